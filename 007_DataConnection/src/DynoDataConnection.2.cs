@@ -9,9 +9,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Settings.Properties;
-using DynoCalculation;
-using OBDDataConnectionProtocol;
-using DataAcquisitionDevice;
 using System.Management;
 
 namespace DataConnection
