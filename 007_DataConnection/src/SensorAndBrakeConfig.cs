@@ -1,5 +1,7 @@
 namespace DataConnection
 {
+    using System.Collections.Generic;
+    using System.Linq;
     using Settings = global::Settings.Properties.Settings;
 
     /// <summary>
@@ -479,6 +481,58 @@ namespace DataConnection
             {
                 Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
             }
+        }
+
+        public enum ChannelType { UNUSED, AUTO, FREQUENCY }
+
+        /// <summary>
+        /// The setup of one input channel: its display name, unit, input index and how it is used.
+        /// </summary>
+        public class OneChannelSetup
+        {
+            public string name;
+            public string unitType;
+            public int channelIndex;
+            public ChannelType channelType;
+        }
+
+        /// <summary>
+        /// The eight analog inputs of the box, channelIndex 0 to 7, from the setting auxSetup.
+        /// </summary>
+        public static List<OneChannelSetup> auxSetup;
+
+        /// <summary>
+        /// The RPM inputs, keyed "RPM1" to "RPM4", from the setting rpmSetup.
+        /// </summary>
+        public static Dictionary<string, OneChannelSetup> rpmSetup;
+
+        static SensorAndBrakeConfig()
+        {
+            LoadChannelSetup();
+        }
+
+        /// <summary>
+        /// Reads auxSetup and rpmSetup from the settings. Each setting holds entries separated by
+        /// '*', each "name,unit,TYPE"; an entry's position is its channel index.
+        /// </summary>
+        public static void LoadChannelSetup()
+        {
+            auxSetup = ReadChannelSetup(Settings.Default.auxSetup);
+            rpmSetup = ReadChannelSetup(Settings.Default.rpmSetup).ToDictionary(x => "RPM" + (x.channelIndex + 1));
+        }
+
+        private static List<OneChannelSetup> ReadChannelSetup(string setupString)
+        {
+            return setupString.Split(new[] { '*' }, System.StringSplitOptions.RemoveEmptyEntries)
+                .Select(entry => entry.Split(','))
+                .Select((fields, index) => new OneChannelSetup
+                {
+                    name = fields[0],
+                    unitType = fields[1],
+                    channelIndex = index,
+                    channelType = (ChannelType)System.Enum.Parse(typeof(ChannelType), fields[2]),
+                })
+                .ToList();
         }
     }
 }
