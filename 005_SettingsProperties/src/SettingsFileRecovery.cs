@@ -24,9 +24,10 @@ namespace Settings.Properties {
                 Configuration config = ConfigurationManager.OpenExeConfiguration(
                     ConfigurationUserLevel.PerUserRoamingAndLocal
                 );
-                // SaveAs writes the current configuration to the backup path; any failure is
-                // swallowed, so callers cannot tell whether a backup exists.
-                config.SaveAs(GetBackupFile(config.FilePath));
+                // SaveAs writes the current configuration to the backup path, forced so that an
+                // unchanged configuration is written too; any failure is swallowed, so callers
+                // cannot tell whether a backup exists.
+                config.SaveAs(GetBackupFile(config.FilePath), ConfigurationSaveMode.Modified, true);
             } catch (Exception) {
             }
         }
