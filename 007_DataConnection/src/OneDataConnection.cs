@@ -54,25 +54,26 @@ namespace DataConnection
         private List<double> loadCell2Window = new List<double>();
 
         private readonly int boxNumber;
-        private volatile bool closed;
+        private readonly Thread readThread;
+        private readonly ManualResetEvent closed = new ManualResetEvent(false);
         private volatile bool parsing = true;
         private StreamWriter logFile;
 
         public OneDataConnection(int boxNumber)
         {
             this.boxNumber = boxNumber;
-            Thread readThread = new Thread(ReadSerialPort);
+            readThread = new Thread(ReadSerialPort);
             readThread.IsBackground = true;
             readThread.Start();
         }
 
         private void ReadSerialPort()
         {
-            while (!closed)
+            while (!closed.WaitOne(0))
             {
                 if (!serialPort1.IsOpen && !OpenSerialPort())
                 {
-                    Thread.Sleep(1000);
+                    closed.WaitOne(1000);
                     continue;
                 }
 
@@ -93,11 +94,13 @@ namespace DataConnection
                     continue;
                 }
 
-                if (parsing && !closed)
+                if (parsing && !closed.WaitOne(0))
                 {
                     ParseLine(line);
                 }
             }
+
+            try { serialPort1.Close(); } catch { }
         }
 
         private bool OpenSerialPort()
@@ -185,6 +188,7 @@ namespace DataConnection
             sample.aux1 = values[6];
             sample.aux2 = values[7];
             sample.aux3 = values[8];
+            sample.aux = values.Skip(6).Take(8).ToArray();
 
             // The change of the averaged roller speed, in rad/s, over the time since the last line.
             double deltaT = sample.timeStamp - previous.timeStamp;
@@ -228,11 +232,18 @@ namespace DataConnection
             }
         }
 
+        /// <summary>
+        /// Stops the reading thread, which closes the port; called from another thread, it waits
+        /// until the thread has ended.
+        /// </summary>
         public void CloseDynoDataConnection()
         {
-            closed = true;
+            closed.Set();
+            if (Thread.CurrentThread != readThread)
+            {
+                readThread.Join();
+            }
             StopLogging();
-            try { serialPort1.Close(); } catch { }
             dynoConnectionEstablished = false;
         }
 
