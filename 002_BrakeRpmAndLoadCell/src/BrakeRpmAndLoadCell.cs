@@ -644,11 +644,11 @@ namespace BrakeRpmAndLoadCell
 
             for (int i = 0; i < Settings.Properties.Settings.Default.numberOfEGTs; i++)
             {
-                // The sample can carry fewer EGT readings than are configured. Channels with no
-                // matching reading keep their last value instead of being reset.
-                if (e.processedDynoSample.EGT.Count() > i)
+                // The sample carries one EGT reading, for the first channel. The other channels
+                // keep their last value instead of being reset.
+                if (i == 0)
                 {
-                    this.EGT[i].y = (float)e.processedDynoSample.EGT[i];
+                    this.EGT[i].y = (float)e.processedDynoSample.EGT;
                 }
             }
 

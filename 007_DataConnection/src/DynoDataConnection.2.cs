@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ZedGraph;
 using System.IO.Ports;
 using System.Runtime.Serialization;
@@ -45,6 +46,8 @@ namespace DataConnection
         public double EGT;
         public double aux2;
         public double aux3;
+        public double[] aux = new double[8]; // the eight analog inputs
+        public Dictionary<string, double> rpmFreqChannels = new Dictionary<string, double>(); // "RPM1".."RPM4"
         public double instantEngineRPM;
         public double roller1RPM; // processed and averaged
         public double roller2RPM;
@@ -72,6 +75,10 @@ namespace DataConnection
         public Torque loadCell2Torque = new Torque();
         public Torque loadCell3Torque = new Torque();
         public Torque loadCell4Torque = new Torque();
+        public Power dynoDragPower = new Power(); // the inertia part of wheelHP
+        public Torque dynoDragTq = new Torque();
+        public Power measuredPower = new Power(); // the load cell part of wheelHP
+        public Torque measuredTq = new Torque();
     }
 
     public class OneBoxProcessedSample
@@ -81,6 +88,7 @@ namespace DataConnection
         public double EGT;
         public double aux2;
         public double aux3;
+        public double[] aux = new double[8]; // the eight analog inputs
         public double roller1RPM; // processed and averaged
         public double roller2RPM;
 

@@ -603,6 +603,7 @@ namespace DataConnection
             thisSample.aux1 = e.processedDynoSample.aux1;
             thisSample.aux2 = e.processedDynoSample.aux2;
             thisSample.aux3 = e.processedDynoSample.aux3;
+            thisSample.aux = e.processedDynoSample.aux;
             thisSample.EGT = e.processedDynoSample.EGT;
             // The gear ratio is captured per sample, so a later settings change does not alter
             // samples already in the window.
@@ -634,6 +635,8 @@ namespace DataConnection
             /// so DON'T use OBD-II for overall gear ratio since this will
             /// correct for it twice!
             double loadCellHP = 0, loadCellHP2 = 0, loadCellHP3 = 0, loadCellHP4 = 0;
+            // The inertia part of each term above: the power that turns the dyno's own drums.
+            double dragHP1 = 0, dragHP2 = 0, dragHP3 = 0, dragHP4 = 0;
             double roller1 = 0, roller2 = 0, roller3 = 0, roller4 = 0;
 
             double instantRoller1RPM = 0, instantRoller2RPM = 0, instantRoller3RPM = 0, instantRoller4RPM = 0;
@@ -645,6 +648,7 @@ namespace DataConnection
                 // roller RPM. For example, 0 acceleration, 100 Nm and 1000 RPM give 100000.
                 loadCellHP = (e.processedDynoSample.angularAcceleration1 * drumInertia1 +
                     thisSample.loadCell1Torque.torqueInNm) * roller1;
+                dragHP1 = e.processedDynoSample.angularAcceleration1 * drumInertia1 * roller1;
                 instantRoller1RPM = thisSample.instantRoller1RPM;
                 loadCell1Torque = thisSample.loadCell1Torque.torqueInNm;
 
@@ -655,6 +659,7 @@ namespace DataConnection
                 {
                     loadCellHP2 = (e.processedDynoSample.angularAcceleration1 * drumInertia2 +
                         thisSample.loadCell2Torque.torqueInNm) * roller1;
+                    dragHP2 = e.processedDynoSample.angularAcceleration1 * drumInertia2 * roller1;
                     loadCell2Torque = thisSample.loadCell2Torque.torqueInNm;
                 }
             }
@@ -663,12 +668,14 @@ namespace DataConnection
                 roller1 = thisSample.roller1RPM;
                 loadCellHP = (e.processedDynoSample.angularAcceleration1 * drumInertia1 +
                     thisSample.loadCell1Torque.torqueInNm) * roller1;
+                dragHP1 = e.processedDynoSample.angularAcceleration1 * drumInertia1 * roller1;
 
                 // At function index 1, sensor 1 speaks for both brakes in the pair. Roller 2
                 // speed, instant speed and acceleration are all taken from roller 1.
                 roller2 = thisSample.roller1RPM;
                 loadCellHP2 = (e.processedDynoSample.angularAcceleration1 * drumInertia2 +
                     thisSample.loadCell2Torque.torqueInNm) * roller2;
+                dragHP2 = e.processedDynoSample.angularAcceleration1 * drumInertia2 * roller2;
 
                 instantRoller1RPM = thisSample.instantRoller1RPM;
                 instantRoller2RPM = thisSample.instantRoller1RPM;
@@ -681,6 +688,7 @@ namespace DataConnection
                 roller2 = thisSample.roller2RPM;
                 loadCellHP2 = (e.processedDynoSample.angularAcceleration2 * drumInertia2 +
                     thisSample.loadCell2Torque.torqueInNm) * roller2;
+                dragHP2 = e.processedDynoSample.angularAcceleration2 * drumInertia2 * roller2;
                 instantRoller2RPM = thisSample.instantRoller2RPM;
                 loadCell2Torque = thisSample.loadCell2Torque.torqueInNm;
 
@@ -691,6 +699,7 @@ namespace DataConnection
                 {
                     loadCellHP = (e.processedDynoSample.angularAcceleration2 * drumInertia1 +
                         thisSample.loadCell1Torque.torqueInNm) * roller2;
+                    dragHP1 = e.processedDynoSample.angularAcceleration2 * drumInertia1 * roller2;
                     loadCell1Torque = thisSample.loadCell1Torque.torqueInNm;
                 }
             }
@@ -701,10 +710,12 @@ namespace DataConnection
                 roller1 = thisSample.roller2RPM;
                 loadCellHP = (e.processedDynoSample.angularAcceleration2 * drumInertia1 +
                     thisSample.loadCell1Torque.torqueInNm) * roller1;
+                dragHP1 = e.processedDynoSample.angularAcceleration2 * drumInertia1 * roller1;
 
                 roller2 = thisSample.roller2RPM;
                 loadCellHP2 = (e.processedDynoSample.angularAcceleration2 * drumInertia2 +
                     thisSample.loadCell2Torque.torqueInNm) * roller2;
+                dragHP2 = e.processedDynoSample.angularAcceleration2 * drumInertia2 * roller2;
 
                 instantRoller1RPM = thisSample.instantRoller2RPM;
                 instantRoller2RPM = thisSample.instantRoller2RPM;
@@ -732,6 +743,7 @@ namespace DataConnection
                     roller3 = thisSample.roller3RPM;
                     loadCellHP3 = (angularAcceleration3 * drumInertia3 +
                         thisSample.loadCell3Torque.torqueInNm) * roller3;
+                    dragHP3 = angularAcceleration3 * drumInertia3 * roller3;
                     instantRoller3RPM = thisSample.instantRoller3RPM;
                     loadCell3Torque = thisSample.loadCell3Torque.torqueInNm;
                 }
@@ -740,9 +752,11 @@ namespace DataConnection
                     roller3 = thisSample.roller3RPM;
                     loadCellHP3 = (angularAcceleration3 * drumInertia3 +
                         thisSample.loadCell3Torque.torqueInNm) * roller3;
+                    dragHP3 = angularAcceleration3 * drumInertia3 * roller3;
                     roller4 = thisSample.roller3RPM;
                     loadCellHP4 = (angularAcceleration3 * drumInertia4 +
                         thisSample.loadCell4Torque.torqueInNm) * roller4;
+                    dragHP4 = angularAcceleration3 * drumInertia4 * roller4;
 
                     instantRoller3RPM = thisSample.instantRoller3RPM;
                     instantRoller4RPM = thisSample.instantRoller3RPM;
@@ -755,6 +769,7 @@ namespace DataConnection
                     roller4 = thisSample.roller4RPM;
                     loadCellHP4 = (angularAcceleration4 * drumInertia4 +
                         thisSample.loadCell4Torque.torqueInNm) * roller4;
+                    dragHP4 = angularAcceleration4 * drumInertia4 * roller4;
                     instantRoller4RPM = thisSample.instantRoller4RPM;
                     loadCell4Torque = thisSample.loadCell4Torque.torqueInNm;
                 } 
@@ -765,9 +780,11 @@ namespace DataConnection
                     roller3 = thisSample.roller4RPM;
                     loadCellHP3 = (angularAcceleration4 * drumInertia3 +
                         thisSample.loadCell3Torque.torqueInNm) * roller3;
+                    dragHP3 = angularAcceleration4 * drumInertia3 * roller3;
                     roller4 = thisSample.roller4RPM;
                     loadCellHP4 = (angularAcceleration4 * drumInertia4 +
                         thisSample.loadCell4Torque.torqueInNm) * roller4;
+                    dragHP4 = angularAcceleration4 * drumInertia4 * roller4;
 
                     instantRoller3RPM = thisSample.instantRoller4RPM;
                     instantRoller4RPM = thisSample.instantRoller4RPM;
@@ -848,6 +865,14 @@ namespace DataConnection
                 thisSample.wheelTorque.value = thisSample.wheelTorque.value * Settings.Properties.Settings.Default.envCorrectionFactor;
                 thisSample.wheelHP.value = thisSample.wheelHP.value * Settings.Properties.Settings.Default.envCorrectionFactor;
             }
+
+            // The drag is the inertia part of the wheel figures; what the load cells measured is
+            // the rest.
+            double dragHP = dragHP1 + dragHP2 + dragHP3 + dragHP4;
+            thisSample.dynoDragPower.HP = dragHP / 7120.90898;
+            thisSample.dynoDragTq.torqueInNm = thisSample.engineRPM != 0 ? dragHP / thisSample.engineRPM : 0;
+            thisSample.measuredPower.value = thisSample.wheelHP.value - thisSample.dynoDragPower.value;
+            thisSample.measuredTq.value = thisSample.wheelTorque.value - thisSample.dynoDragTq.value;
             averageDataSet.Add(thisSample);
 
             // Keeps at most smoothingFactor (5) samples, dropping the oldest first. The outputs
@@ -868,6 +893,11 @@ namespace DataConnection
             args.processedDynoSample.aux1               = averageDataSet.Average(x => x.aux1);
             args.processedDynoSample.aux2               = averageDataSet.Average(x => x.aux2);
             args.processedDynoSample.aux3               = averageDataSet.Average(x => x.aux3);
+            args.processedDynoSample.aux                = Enumerable.Range(0, 8).Select(i => averageDataSet.Average(x => x.aux[i])).ToArray();
+            args.processedDynoSample.dynoDragPower.value = averageDataSet.Average(x => x.dynoDragPower.value);
+            args.processedDynoSample.dynoDragTq.value   = averageDataSet.Average(x => x.dynoDragTq.value);
+            args.processedDynoSample.measuredPower.value = averageDataSet.Average(x => x.measuredPower.value);
+            args.processedDynoSample.measuredTq.value   = averageDataSet.Average(x => x.measuredTq.value);
 
             // Averaged signals
             args.processedDynoSample.loadCell1Torque.value      = averageDataSet.Average(x => x.loadCell1Torque.value);
@@ -884,6 +914,10 @@ namespace DataConnection
             args.processedDynoSample.roller2RPM                 = averageDataSet.Average(x => x.roller2RPM);
             args.processedDynoSample.roller3RPM                 = averageDataSet.Average(x => x.roller3RPM);
             args.processedDynoSample.roller4RPM                 = averageDataSet.Average(x => x.roller4RPM);
+            args.processedDynoSample.rpmFreqChannels["RPM1"]    = args.processedDynoSample.roller1RPM;
+            args.processedDynoSample.rpmFreqChannels["RPM2"]    = args.processedDynoSample.roller2RPM;
+            args.processedDynoSample.rpmFreqChannels["RPM3"]    = args.processedDynoSample.roller3RPM;
+            args.processedDynoSample.rpmFreqChannels["RPM4"]    = args.processedDynoSample.roller4RPM;
 
             // NON Averaged signals
             args.processedDynoSample.instantRoller1RPM          = thisSample.instantRoller1RPM;

@@ -332,7 +332,7 @@ namespace Settings.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("EGT1")]
         public string egtChannelNames {
             get {
                 return ((string)(this["egtChannelNames"]));
