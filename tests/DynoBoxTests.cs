@@ -50,7 +50,7 @@ namespace Dyno.Tests
         {
             dyno?.CloseDynoDataConnection();
             boxes.ForEach(b => b.Dispose());
-            Settings.Default.Reset();
+            Settings.Default.Reload();
         }
 
         [Fact]
@@ -108,8 +108,7 @@ namespace Dyno.Tests
             Assert.Equal(sum / 7120.90898 * 0.74569987, s.wheelHP.value, 6);
 
             dyno.ProgramBrake(10, 20, 30, 40);
-            Assert.True(StandIn.Until(() => boxes[1].Output.Contains("PWM;6000;8000")));
-            Assert.Contains("PWM;2000;4000", boxes[0].Output);
+            Assert.True(StandIn.Until(() => boxes[1].Output.Contains("PWM;6000;8000") && boxes[0].Output.Contains("PWM;2000;4000")));
         }
 
         [Theory]

@@ -14,7 +14,7 @@ namespace Dyno.Tests
     {
         public void Dispose()
         {
-            Settings.Default.Reset();
+            Settings.Default.Reload();
             SensorAndBrakeConfig.sensorAndBrakeConfigWord = (short)Settings.Default.sensorAndBrakeConfig;
             SensorAndBrakeConfig.sensorAndBrakeConfigWord2 = (short)Settings.Default.sensorAndBrakeConfig2;
         }

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Builds and starts the dyno program with the dyno box stand-in linked at /tmp/dynobox1 (the
+# dynoPort1 of DynoHost.exe.config), fed from box-sample.txt; under Xvfb where there is no display.
+set -e
+root=$(cd "$(dirname "$0")/../.." && pwd)
+make -C "$root/stubs" >/dev/null
+dotnet build "$root/examples/DynoHost/DynoHost.csproj" -v q -nologo
+"$root/stubs/out/dynobox" /tmp/dynobox1 "$root/examples/DynoHost/box-sample.txt" 100 &
+trap 'kill $!' EXIT
+cd "$root/examples/DynoHost/bin/Debug/net48"
+export LD_PRELOAD="$root/stubs/out/libptymodem.so" MONO_IOMAP=all
+if [ -n "${DISPLAY:-}" ]; then mono DynoHost.exe; else xvfb-run -a mono DynoHost.exe; fi
