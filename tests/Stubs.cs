@@ -26,6 +26,7 @@ namespace Dyno.Tests
                 "\"" + Link + "\" " + string.Join(" ", args))
             {
                 UseShellExecute = false,
+                RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             });
             process.OutputDataReceived += (s, e) => { lock (output) { if (e.Data != null) output.Add(e.Data); } };
@@ -36,6 +37,15 @@ namespace Dyno.Tests
         public List<string> Output
         {
             get { lock (output) { return new List<string>(output); } }
+        }
+
+        /// <summary>
+        /// Writes a line to the stand-in's standard input.
+        /// </summary>
+        public void Input(string line)
+        {
+            process.StandardInput.WriteLine(line);
+            process.StandardInput.Flush();
         }
 
         public static string Data(string name)

@@ -233,7 +233,7 @@ namespace DataConnection
         private string usbPortName = "";
 
         public static string RPMString = "010C";
-        public static string speedString = "010C";
+        public static string speedString = "010D";
         public static string engineTemperatureString = "0105";
         public static string throttlePositionString = "0111";
         public static string engineLoadString = "0104";
