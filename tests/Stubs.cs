@@ -54,11 +54,11 @@ namespace Dyno.Tests
         }
 
         /// <summary>
-        /// Waits up to ten seconds for the condition.
+        /// Waits for the condition, up to ten seconds unless told.
         /// </summary>
-        public static bool Until(Func<bool> condition)
+        public static bool Until(Func<bool> condition, int milliseconds = 10000)
         {
-            for (int i = 0; i < 200 && !condition(); i++)
+            for (int i = 0; i < milliseconds / 50 && !condition(); i++)
             {
                 Thread.Sleep(50);
             }

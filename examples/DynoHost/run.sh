@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds and starts the dyno program with the dyno box stand-in linked at /tmp/dynobox1 (the
-# dynoPort1 of DynoHost.exe.config), fed from box-sample.txt; under Xvfb where there is no display.
+# dynoPort1 of DynoHost.exe.config), fed from box-sample.txt, and the VM167 card's stand-in reading
+# vm167-inputs.txt and writing /tmp/vm167-outputs.txt; under Xvfb where there is no display.
 set -e
 root=$(cd "$(dirname "$0")/../.." && pwd)
 make -C "$root/stubs" >/dev/null
@@ -9,4 +10,5 @@ dotnet build "$root/examples/DynoHost/DynoHost.csproj" -v q -nologo
 trap 'kill $!' EXIT
 cd "$root/examples/DynoHost/bin/Debug/net48"
 export LD_PRELOAD="$root/stubs/out/libptymodem.so" MONO_IOMAP=all
+export VM167_ANALOG_FILE="${VM167_ANALOG_FILE:-$root/examples/DynoHost/vm167-inputs.txt}" VM167_DIGITAL_FILE="${VM167_DIGITAL_FILE:-/tmp/vm167-outputs.txt}"
 if [ -n "${DISPLAY:-}" ]; then mono DynoHost.exe; else xvfb-run -a mono DynoHost.exe; fi
