@@ -215,8 +215,11 @@ namespace MathChannels
                     }
 
                     
-                    System.Windows.Forms.MessageBox.Show("Error in formula: \n" + mpg, "Syntax error");
+                    // The window is gone before this thread shows anything: Mono's Windows Forms
+                    // cannot run windows on two threads at once.
                     keepPleaseWaitWindowAlive.keepAlive = false;
+                    pleaseWaitThread.Join();
+                    System.Windows.Forms.MessageBox.Show("Error in formula: \n" + mpg, "Syntax error");
                     return false;
                 }
                 else
@@ -229,6 +232,7 @@ namespace MathChannels
                     obj = Activator.CreateInstance(type);
                     validated = true;
                     keepPleaseWaitWindowAlive.keepAlive = false;
+                    pleaseWaitThread.Join();
 
                     return true;
                 }
