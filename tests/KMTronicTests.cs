@@ -62,11 +62,6 @@ namespace Dyno.Tests
             return Application.OpenForms.OfType<global::KMTronic.ConfigVMTronic>().Single(x => x.Visible);
         }
 
-        private static bool Pump(Func<bool> condition)
-        {
-            return StandIn.Until(() => { Application.DoEvents(); return condition(); });
-        }
-
         private static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
@@ -137,11 +132,11 @@ namespace Dyno.Tests
             Plugin("3000,EngineRPM,False*0,<none>,False*1.5,Boost,True*0,<none>,False*", true);
 
             // Engine RPM is 1100 times the gear ratio.
-            Assert.True(Pump(() => board.Output.Count == 2));
+            Assert.True(StandIn.Pump(() => board.Output.Count == 2));
             Assert.Equal(new[] { "relay 1 on", "relay 3 on" }, board.Output.OrderBy(x => x));
             boost.y = 2;
             global::Settings.Properties.Settings.Default.gearRatio = 2;
-            Assert.True(Pump(() => board.Output.Count == 4));
+            Assert.True(StandIn.Pump(() => board.Output.Count == 4));
             Assert.Equal(new[] { "relay 1 off", "relay 3 off" }, board.Output.Skip(2).OrderBy(x => x));
         }
     }

@@ -77,7 +77,7 @@ namespace Dyno.Tests
             channels[0].y = 5;
             pluginChannel.calculateChannel(dyno, channels);
             Assert.Equal(2.5f, pluginChannel.math1.y);
-            Assert.True(StandIn.Until(() => { Application.DoEvents(); return !Application.OpenForms.OfType<PleaseWait>().Any(x => x.Visible); }));
+            Assert.True(StandIn.Pump(() => !Application.OpenForms.OfType<PleaseWait>().Any(x => x.Visible)));
         }
 
         [Fact]

@@ -48,6 +48,15 @@ namespace Dyno.Tests
             process.StandardInput.Flush();
         }
 
+        /// <summary>
+        /// Waits for the condition while the test's own message loop runs, so that the windows'
+        /// timers tick.
+        /// </summary>
+        public static bool Pump(Func<bool> condition, int milliseconds = 10000)
+        {
+            return Until(() => { System.Windows.Forms.Application.DoEvents(); return condition(); }, milliseconds);
+        }
+
         public static string Data(string name)
         {
             return Path.Combine(Root, "tests", "data", name);

@@ -60,11 +60,6 @@ namespace Dyno.Tests
             return plugin;
         }
 
-        private static bool Pump(Func<bool> condition, int milliseconds = 10000)
-        {
-            return StandIn.Until(() => { Application.DoEvents(); return condition(); }, milliseconds);
-        }
-
         /// <summary>
         /// Runs the action on the plug-in's dialog once the menu entry has opened it.
         /// </summary>
@@ -92,9 +87,9 @@ namespace Dyno.Tests
             Plugin();
             Assert.Equal(new[] { "Boost", "In1" }, channels.Take(2).Select(x => x.name));
             Assert.Equal("bar", channels[0].unit);
-            Assert.True(Pump(() => channels[0].y == 1 && Math.Abs(channels[1].y - 1023 / 1024f * 5) < 1e-4));
+            Assert.True(StandIn.Pump(() => channels[0].y == 1 && Math.Abs(channels[1].y - 1023 / 1024f * 5) < 1e-4));
             File.WriteAllText(inputs, "256 0 0 0 0 0 0 0");
-            Assert.True(Pump(() => channels[0].y == 0.5f));
+            Assert.True(StandIn.Pump(() => channels[0].y == 0.5f));
         }
 
         [Fact]
@@ -118,7 +113,7 @@ namespace Dyno.Tests
             OnDialog(plugin, dialog => { edit(dialog, "Oil"); ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick(); });
             Assert.True(changed);
             Assert.Equal("Oil", channels[0].name);
-            Assert.True(Pump(() => channels[0].y == 2));
+            Assert.True(StandIn.Pump(() => channels[0].y == 2));
 
             OnDialog(plugin, dialog => { edit(dialog, "Fuel"); ((Button)dialog.Controls.Find("cancelButton", true)[0]).PerformClick(); });
             Assert.Equal("Oil", channels[0].name);
@@ -126,7 +121,7 @@ namespace Dyno.Tests
             VM167Settings.Default.Reload();
             Plugin();
             Assert.Equal("Oil", channels[0].name);
-            Assert.True(Pump(() => channels[0].y == 2));
+            Assert.True(StandIn.Pump(() => channels[0].y == 2));
         }
 
         [Fact]
@@ -138,10 +133,10 @@ namespace Dyno.Tests
             VM167Settings.Default.Save();
             Plugin();
             // Engine RPM 3300 is over 3000 but not over 3300; Boost 1 bar is under 1.5.
-            Assert.True(Pump(() => File.Exists(outputs) && File.ReadAllText(outputs) == "5\n"));
+            Assert.True(StandIn.Pump(() => File.Exists(outputs) && File.ReadAllText(outputs) == "5\n"));
 
             File.WriteAllText(inputs, "1023 0 0 0 0 0 0 0");
-            Assert.True(Pump(() => File.ReadAllText(outputs) == "1\n"));
+            Assert.True(StandIn.Pump(() => File.ReadAllText(outputs) == "1\n"));
         }
 
         [Fact]
@@ -153,7 +148,7 @@ namespace Dyno.Tests
             VM167Settings.Default.Save();
             Plugin();
             Assert.Equal(8, channels.Count);
-            Assert.False(Pump(() => channels[0].y != 0 || File.Exists(outputs), 1000));
+            Assert.False(StandIn.Pump(() => channels[0].y != 0 || File.Exists(outputs), 1000));
         }
 
         [Theory]
