@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
 using System.Linq;
 using System.Windows.Forms;
 using DataConnection;
@@ -20,8 +21,9 @@ namespace DynoHost
         public List<IDataIOProvider> plugins = new List<IDataIOProvider>();
 
         /// <summary>
-        /// Every plug-in's channels, in plug-in order; refilled in place when a plug-in's channels
-        /// change, since the plug-ins keep this list.
+        /// Every plug-in's channels; refilled in place when a plug-in's channels change, since the
+        /// plug-ins keep this list, and math channels compile their inputs' positions in it: a
+        /// channel keeps its place, one that is gone is dropped and a new one goes at the end.
         /// </summary>
         public readonly List<OnePlugInDataConnection> channels = new List<OnePlugInDataConnection>();
 
@@ -75,8 +77,9 @@ namespace DynoHost
 
         public void RefillChannels()
         {
-            channels.Clear();
-            channels.AddRange(plugins.Where(x => x.pluginDataConnections != null).SelectMany(x => x.pluginDataConnections));
+            List<OnePlugInDataConnection> published = plugins.Where(x => x.pluginDataConnections != null).SelectMany(x => x.pluginDataConnections).ToList();
+            channels.RemoveAll(x => !published.Contains(x));
+            channels.AddRange(published.Where(x => !channels.Contains(x)));
         }
 
         private void ShowValues()
@@ -108,6 +111,12 @@ namespace DynoHost
         {
             refreshTimer.Stop();
             dynoDataConnection.CloseDynoDataConnection();
+            // Mono writes a setting that still holds its default value as an empty value; one given
+            // its own value is written as it is.
+            foreach (SettingsProperty property in global::Settings.Properties.Settings.Default.Properties)
+            {
+                global::Settings.Properties.Settings.Default[property.Name] = global::Settings.Properties.Settings.Default[property.Name];
+            }
             global::Settings.Properties.Settings.Default.Save();
             SettingsFileRecovery.BackupUserSettings();
             base.OnFormClosed(e);

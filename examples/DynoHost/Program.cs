@@ -39,10 +39,27 @@ namespace DynoHost
             }
             catch (ConfigurationErrorsException e)
             {
-                if (!SettingsFileRecovery.RestoreUserSettings(e.Filename))
-                {
-                    SettingsFileRecovery.DeleteUserSettings(e.Filename);
-                }
+                RecoverUserSettings(e.Filename);
+            }
+
+            // Under Mono, Settings.Default reads a file of its own, which the first read of a
+            // setting names when it cannot be read.
+            try
+            {
+                _ = global::Settings.Properties.Settings.Default.dynoPort1;
+            }
+            catch (ConfigurationErrorsException e)
+            {
+                RecoverUserSettings(e.Filename);
+                global::Settings.Properties.Settings.Default.Reload();
+            }
+        }
+
+        private static void RecoverUserSettings(string file)
+        {
+            if (!SettingsFileRecovery.RestoreUserSettings(file))
+            {
+                SettingsFileRecovery.DeleteUserSettings(file);
             }
         }
     }
