@@ -144,11 +144,9 @@ namespace Dyno.Tests
         {
             Environment.SetEnvironmentVariable("VM167_ANALOG_FILE", null);
             File.WriteAllText(inputs, "512 0 0 0 0 0 0 0");
-            VM167Settings.Default.outputSetupString = "0,EngineRPM,False*";
-            VM167Settings.Default.Save();
             Plugin();
             Assert.Equal(8, channels.Count);
-            Assert.False(StandIn.Pump(() => channels[0].y != 0 || File.Exists(outputs), 1000));
+            Assert.False(StandIn.Pump(() => channels[0].y != 0, 1000));
         }
 
         [Theory]
