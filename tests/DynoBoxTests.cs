@@ -77,20 +77,40 @@ namespace Dyno.Tests
             Assert.Equal(10, dyno.dataSetUpdateFrequency1, 6);
             Assert.Equal(10, dyno.averageLoadCellReading1, 6);
 
-            dyno.StopParsingSerialPort();
-            Thread.Sleep(200);
-            int paused = SampleCount();
-            Thread.Sleep(300);
-            Assert.Equal(paused, SampleCount());
-            dyno.ResumeParsingSerialPort();
-            Assert.True(StandIn.Until(() => SampleCount() > paused + 3));
-
             dyno.CloseDynoDataConnection();
             Assert.False(dyno.dynoConnectionEstablished);
             Thread.Sleep(100);
             int closed = SampleCount();
             Thread.Sleep(300);
             Assert.Equal(closed, SampleCount());
+        }
+
+        [Fact]
+        public void APauseParsesNothingAndAResumeStartsFromNewLines()
+        {
+            // 40 lines at 1000 rpm, then 60 at 2000, one every 20 ms.
+            Connect("box-step.txt");
+            Assert.Equal(1000, LastSample().roller1RPM, 6);
+            dyno.StopParsingSerialPort();
+            int paused = SampleCount();
+            Thread.Sleep(1000);
+            Assert.Equal(paused, SampleCount());
+            dyno.ResumeParsingSerialPort();
+            Assert.True(StandIn.Until(() => SampleCount() > paused));
+            lock (samples) Assert.Equal(2000, samples[paused].roller1RPM, 6);
+
+            Random random = new Random();
+            for (int i = 0; i < 500; i++)
+            {
+                dyno.StopParsingSerialPort();
+                paused = SampleCount();
+                Thread.Sleep(random.Next(3));
+                Assert.Equal(paused, SampleCount());
+                dyno.ResumeParsingSerialPort();
+                Thread.Sleep(random.Next(3));
+            }
+            paused = SampleCount();
+            Assert.True(StandIn.Until(() => SampleCount() > paused + 3));
         }
 
         [Fact]

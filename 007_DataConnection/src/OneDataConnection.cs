@@ -57,6 +57,10 @@ namespace DataConnection
         private readonly Thread readThread;
         private readonly ManualResetEvent closed = new ManualResetEvent(false);
         private volatile bool parsing = true;
+        /// <summary>
+        /// Held while a line is parsed and its sample raised, and by StopParsingSerialPort.
+        /// </summary>
+        private readonly object parseLock = new object();
         private StreamWriter logFile;
 
         public OneDataConnection(int boxNumber)
@@ -94,9 +98,12 @@ namespace DataConnection
                     continue;
                 }
 
-                if (parsing && !closed.WaitOne(0))
+                lock (parseLock)
                 {
-                    ParseLine(line);
+                    if (parsing && !closed.WaitOne(0))
+                    {
+                        ParseLine(line);
+                    }
                 }
             }
 
@@ -247,9 +254,20 @@ namespace DataConnection
             dynoConnectionEstablished = false;
         }
 
+        /// <summary>
+        /// Once it returns, no line is parsed until ResumeParsingSerialPort, and the averaging
+        /// windows are empty, so the samples after a resume are made of new lines only.
+        /// </summary>
         public void StopParsingSerialPort()
         {
-            parsing = false;
+            lock (parseLock)
+            {
+                parsing = false;
+                roller1Window.Clear();
+                roller2Window.Clear();
+                loadCell1Window.Clear();
+                loadCell2Window.Clear();
+            }
         }
 
         public void ResumeParsingSerialPort()
