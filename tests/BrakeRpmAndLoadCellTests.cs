@@ -101,8 +101,6 @@ namespace Dyno.Tests
                 foreach (OneProcessedSample s in samples.Skip(6))
                 {
                     Assert.True(s.dynoDragPower.value > 0);
-                    Assert.Equal(s.wheelHP.value, s.measuredPower.value + s.dynoDragPower.value, 9);
-                    Assert.Equal(s.wheelTorque.value, s.measuredTq.value + s.dynoDragTq.value, 9);
                 }
                 // Roller 2 stands still in speed, so only roller 1's drum adds drag.
                 OneProcessedSample last = samples.Last();

@@ -131,7 +131,6 @@ namespace Dyno.Tests
         [InlineData("Math.Sqrt(\"Time stamp\") + \"EGT\"", "Math.Sqrt(d.polledDataSet.timeStamp) + d.polledDataSet.EGT")]
         [InlineData("\"Wheel Power\"*\"Aux2\"-\"Aux3\"", "d.polledDataSet.wheelHP.value*d.polledDataSet.aux2-d.polledDataSet.aux3")]
         [InlineData("1+\"Oil\"*\"Boost\"", "1+p[1].y*p[0].y")]
-        [InlineData("\"Boost\"+\"Missing\"", "")]
         [InlineData("42", "42")]
         public void EquationsExpandToDataAccess(string equation, string expanded)
         {

@@ -1,8 +1,9 @@
 /* Stand-in for an ELM327 OBD-II adapter (a device) on a pseudo-terminal linked at the path given.
- * It answers ATZ, ATI, ATSP0, ATE0/1, ATH0/1, ATL0/1 and ATS0/1 as the adapter does, each reply
- * ending in its ">" prompt, and the requests 010C (engine RPM), 010D (speed) and 0105 (coolant
- * temperature) from the values given on the command line. A line "RPM SPEED COOLANT" on standard
- * input gives new values. Echo and spaces are on, headers and linefeeds off, until turned off.
+ * It answers ATZ, ATI, ATSP0, ATE0/1 and ATS0/1 as the adapter does, and ATH0 and ATL0 (headers
+ * and linefeeds, off after ATZ) with OK, each reply ending in its ">" prompt, and the requests 010C
+ * (engine RPM), 010D (speed) and 0105 (coolant temperature) from the values given on the command
+ * line. A line "RPM SPEED COOLANT" on standard input gives new values. Echo and spaces are on until
+ * turned off.
  * Usage: elm327 LINK RPM SPEED_KMH COOLANT_C */
 #include "pty.h"
 #include <ctype.h>
@@ -12,15 +13,13 @@
 #include <string.h>
 #include <unistd.h>
 
-static int echo = 1, spaces = 1, headers = 0, linefeeds = 0;
+static int echo = 1, spaces = 1;
 static double rpm, speed, coolant;
 
 /* The data bytes of a reply, e.g. "410C1AF8", as the adapter formats them. */
 static void reply(char *out, const char *hex)
 {
     char *o = out;
-    if (headers)
-        o += sprintf(o, spaces ? "7E8 %02X " : "7E8%02X", (unsigned)(strlen(hex) / 2));
     for (size_t i = 0; i < strlen(hex); i += 2)
         o += sprintf(o, spaces ? "%.2s " : "%.2s", hex + i);
     strcpy(o, "\r");
@@ -29,29 +28,25 @@ static void reply(char *out, const char *hex)
 static void answer(int master, const char *command, const char *raw)
 {
     char out[256] = "", hex[32];
-    const char *eol = linefeeds ? "\r\n" : "\r";
     if (echo) {
         strcat(out, raw);
-        strcat(out, eol);
+        strcat(out, "\r");
     }
     char *o = out + strlen(out);
     if (!strcmp(command, "ATZ")) {
         echo = spaces = 1;
-        headers = linefeeds = 0;
         sprintf(o, "\r\rELM327 v1.5\r");
     } else if (!strcmp(command, "ATI"))
-        sprintf(o, "ELM327 v1.5%s", eol);
-    else if (!strcmp(command, "ATSP0"))
-        sprintf(o, "OK%s", eol);
-    else if (!strncmp(command, "ATE", 3) || !strncmp(command, "ATH", 3) || !strncmp(command, "ATL", 3) || !strncmp(command, "ATS", 3)) {
+        sprintf(o, "ELM327 v1.5\r");
+    else if (!strcmp(command, "ATSP0") || !strcmp(command, "ATH0") || !strcmp(command, "ATL0"))
+        sprintf(o, "OK\r");
+    else if (!strncmp(command, "ATE", 3) || !strncmp(command, "ATS", 3)) {
         int on = command[3] == '1';
-        switch (command[2]) {
-        case 'E': echo = on; break;
-        case 'H': headers = on; break;
-        case 'L': linefeeds = on; break;
-        case 'S': spaces = on; break;
-        }
-        sprintf(o, "OK%s", linefeeds ? "\r\n" : "\r");
+        if (command[2] == 'E')
+            echo = on;
+        else
+            spaces = on;
+        sprintf(o, "OK\r");
     } else {
         if (!strcmp(command, "010C"))
             sprintf(hex, "410C%04X", (unsigned)(rpm * 4) & 0xFFFF);
@@ -64,9 +59,9 @@ static void answer(int master, const char *command, const char *raw)
         if (hex[0])
             reply(o, hex);
         else
-            sprintf(o, "?%s", eol);
+            sprintf(o, "?\r");
     }
-    strcat(out, linefeeds ? "\r\n>" : "\r>");
+    strcat(out, "\r>");
     if (write(master, out, strlen(out)) < 0)
         perror("write");
 }
