@@ -72,6 +72,12 @@ namespace Dyno.Tests
             plugin.initDynoDataConnection(dyno, channels);
             Assert.DoesNotContain(channels, x => x.name == "Aux2");
             Assert.Contains(channels, x => x.name == "Oil");
+
+            Settings.Default.auxSetup = Settings.Default.auxSetup.Replace("Oil,bar,AUTO", "Oil pressure,bar,UNUSED");
+            dyno.UpdateAuxSetup();
+            plugin.initDynoDataConnection(dyno, channels);
+            Assert.DoesNotContain(channels, x => x.name == "Oil");
+            Assert.Contains(channels, x => x.name == "Boost");
         }
 
         [Fact]

@@ -289,7 +289,7 @@ namespace BrakeRpmAndLoadCell
             {
                 loadCell3Torque.name = "LoadCell3 Torque";
                 loadCell3Torque.unit = torque.unitString();
-                loadCell3Torque.graphPane = 3;
+                loadCell3Torque.graphPane = 1;
                 loadCell3Torque.isY2Axis = true;
                 loadCell3Torque.applyNoiseFiltering = true;
                 loadCell3Torque.showGaugeInRunWindow = true;
@@ -494,11 +494,8 @@ namespace BrakeRpmAndLoadCell
             else if (auxChannel.channelType == SensorAndBrakeConfig.ChannelType.UNUSED && aux.ContainsKey(auxChannel.channelIndex))
             {
                 //remove
+                data.Remove(aux[auxChannel.channelIndex]);
                 aux.Remove(auxChannel.channelIndex);
-                // The list entry is found by name and not by reference. If a channel was renamed
-                // in the same setup change that marked it unused, FindIndex returns -1 and the
-                // indexer throws.
-                data.Remove(data[data.FindIndex(x => x.name == auxChannel.name)]);
             }
         }
 
