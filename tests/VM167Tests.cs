@@ -110,17 +110,17 @@ namespace Dyno.Tests
                 dialog.Controls.Find("inputComboBox", true)[0].Focus();
             };
 
-            OnDialog(plugin, dialog => { edit(dialog, "Oil"); ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick(); });
+            OnDialog(plugin, dialog => { edit(dialog, "Oil, front"); ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick(); });
             Assert.True(changed);
-            Assert.Equal("Oil", channels[0].name);
+            Assert.Equal("Oil. front", channels[0].name);
             Assert.True(StandIn.Pump(() => channels[0].y == 2));
 
             OnDialog(plugin, dialog => { edit(dialog, "Fuel"); ((Button)dialog.Controls.Find("cancelButton", true)[0]).PerformClick(); });
-            Assert.Equal("Oil", channels[0].name);
+            Assert.Equal("Oil. front", channels[0].name);
 
             VM167Settings.Default.Reload();
             Plugin();
-            Assert.Equal("Oil", channels[0].name);
+            Assert.Equal("Oil. front", channels[0].name);
             Assert.True(StandIn.Pump(() => channels[0].y == 2));
         }
 

@@ -56,7 +56,9 @@ namespace VM167Plugin
             for (int i = 0; i < 8; i++)
             {
                 // Each channel becomes "name,unit,minVolt,maxVolt,minUnit,maxUnit*", so ',' and
-                // '*' in a name or unit would shift fields or rows on reload.
+                // '*' in a name or unit become '.', as they would shift fields or rows on reload.
+                names[i] = names[i].Replace(',', '.').Replace('*', '.');
+                units[i] = units[i].Replace(',', '.').Replace('*', '.');
                 builder.AppendFormat("{0},{1},{2},{3},{4},{5}*",
                                      names[i], units[i],
                                      minVolt[i].ToString(ci),

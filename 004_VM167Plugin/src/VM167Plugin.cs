@@ -309,6 +309,7 @@ namespace VM167Plugin
 
                 for (int outputChannel = 0; outputChannel <= 3; outputChannel++)
                 {
+                    triggerSignal = 0;
 
                     switch (configVM167.triggerSetups[outputChannel].triggerChannel)
                     {
