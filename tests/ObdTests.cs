@@ -72,6 +72,15 @@ namespace Dyno.Tests
             adapter.Input("4000 60 50");
             Thread.Sleep(500);
             Assert.Equal(3000u, rpm);
+
+            // On a closed port the loop still waits between queries.
+            obd.Close();
+            int events = 0;
+            obd.onOBDDataReceived += (s, e) => events++;
+            obd.StartOBDLoop();
+            Thread.Sleep(1000);
+            obd.stopOBDLoop = true;
+            Assert.InRange(events, 1, 20);
         }
 
         [Fact]
@@ -79,7 +88,7 @@ namespace Dyno.Tests
         {
             Connected();
             Assert.Equal(60u, obd.Speed());
-            Assert.Equal(50u, obd.EngineTemperature());
+            Assert.Equal(50, obd.EngineTemperature());
             Assert.Equal(1726u, obd.RPM());
         }
 

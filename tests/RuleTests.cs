@@ -127,6 +127,12 @@ namespace Dyno.Tests
             Assert.Equal(30 - 100 * 0.1 * 50 / 1000, load.CalcBrakeVal(2000, 0, 0.1, false, true, false), 9);
             Assert.Equal(100, load.CalcBrakeVal(9000, 0, 0.1, false, false, false));
             Assert.Equal(0, load.CalcBrakeVal(100, 0, 0.1, false, false, false));
+
+            // A gain curve does not move the start brake.
+            Settings.Default.enableLoadControlScaling = true;
+            Settings.Default.gainScalingCurve = "0;2;10000;2";
+            load.Init(2000);
+            Assert.Equal(30, load.CalcBrakeVal(2000, 0, 0.1, true, false, false), 9);
         }
 
         [Fact]
@@ -159,7 +165,7 @@ namespace Dyno.Tests
 
             // The 12 V supply fixes period, range and polarity and corrects the percentage.
             Settings.Default.ydPowerSupply = true;
-            Assert.Equal(10000u, PWM.GetRawPeriod());
+            Assert.Equal(20000u, PWM.GetRawPeriod());
             Assert.Equal(20000u, PWM.periodUs);
             Assert.Equal(46 + 11.7 * 17 / 25.5, PWM.PWMAdjusted(50), 9);
             Assert.Equal(PWM.PWMAdjusted(50 * 12 / 192.0) * 0.92, PWM.SetDutyCycle(50), 9);

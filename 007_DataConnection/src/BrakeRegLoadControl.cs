@@ -27,7 +27,7 @@ namespace DataConnection
             // Seeds the start offset so the first controller output is about brakeValBeforeTest:
             // at controllerStartRPM, p = -offset*gain/1000 = brakeValBeforeTest.
             loadControlOffsetStart = -1000L * (long)Settings.Properties.Settings.Default.brakeValBeforeTest
-             / ScaleGain((double)Settings.Properties.Settings.Default.loadControlStartGain, controllerStartRPM);
+             / (double)Settings.Properties.Settings.Default.loadControlStartGain;
             #endregion
         }
         private double LoadSweepController(double RPM, double RPMoffset, double deltaT, double gain)

@@ -217,7 +217,7 @@ namespace DataConnection
     public class OBDDataConnection
     {
         public uint engineRPM;
-        public bool stopOBDLoop;
+        public volatile bool stopOBDLoop;
         private Task obdTask;
         private SerialPort Port;
         public bool connectionEstablised;
@@ -279,6 +279,8 @@ namespace DataConnection
                 }
                 else
                 {
+                    // The watcher now waits for a device arrival and tries again then.
+                    this.serialPortQuery = new WqlEventQuery("SELECT * FROM Win32_DeviceChangeEvent WHERE EventType = 2");
                     // Errors on close are ignored because the port may never have opened.
                     try
                     {
@@ -300,8 +302,7 @@ namespace DataConnection
                 this.Close();
             }
 
-            // The watcher is restarted with whatever query is current. After a failed connect the
-            // previous query is kept.
+            // The watcher is restarted with whatever query is current.
             this.serialPortWatcher.Stop();
             this.serialPortWatcher.Query = this.serialPortQuery;
             this.serialPortWatcher.Start();
@@ -312,8 +313,11 @@ namespace DataConnection
         private void watcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
             // Every matching device change runs the whole connect-or-reset check again on the
-            // watcher's thread.
-            this.startOBDNoStatus();
+            // watcher's thread, while the polling loop waits for the port.
+            lock (this.Port)
+            {
+                this.startOBDNoStatus();
+            }
         }
 
         public void StartOBDLoop()
@@ -322,6 +326,7 @@ namespace DataConnection
             // last one finished normally.
             if (this.obdTask == null || this.obdTask?.Status == TaskStatus.RanToCompletion)
             {
+                stopOBDLoop = false;
                 this.obdTask = new Task(this.OBD2Loop);
                 this.obdTask.Start();
             }
@@ -331,12 +336,14 @@ namespace DataConnection
         {
             // One args object is reused for every event, so handlers that keep RPM must copy it.
             OnOBDDataReceivedEventArgs dataReceivedEventArgs = new OnOBDDataReceivedEventArgs();
-            stopOBDLoop = false;
             // There is no delay here; pacing comes from the 100 ms sleep in Query plus the wait
             // for the prompt.
             while (!stopOBDLoop)
             {
-                engineRPM = RPM();
+                lock (this.Port)
+                {
+                    engineRPM = RPM();
+                }
 
                 dataReceivedEventArgs.RPM = engineRPM;
 
@@ -594,6 +601,8 @@ namespace DataConnection
             }
             catch
             {
+                // A port that fails at once still paces the polling loop.
+                Thread.Sleep(100);
                 return false;
             }
 
@@ -646,7 +655,7 @@ namespace DataConnection
         /// Get the engine's temperature OBD
         /// </summary>
         /// <returns></returns>
-        public uint EngineTemperature()
+        public int EngineTemperature()
         {
             uint result = 0;
 
@@ -657,7 +666,7 @@ namespace DataConnection
 
             // Coolant temperature is one byte offset by 40, e.g. "41055A" gives 0x5A = 90, which
             // returns 50.
-            return result - 40;
+            return (int)result - 40;
         }
 
         /// <summary>

@@ -208,9 +208,8 @@ namespace DataConnection
         {
             if (Settings.Default.ydPowerSupply == true) // Frequency must be 2.5kHz in IxvaTor 12V PWM Power supply mode.
             {
-                // Returns 10000 counts, half of MAX_PERIOD. GetRawDutyCycle scales against this
-                // value.
-                return MAX_PERIOD / 2;
+                // Returns MAX_PERIOD, 20000 counts. GetRawDutyCycle scales against this value.
+                return MAX_PERIOD;
             }
             else
             {
