@@ -141,14 +141,14 @@ namespace KMTronic
 
             if (configVMTronic.VMTronicConnected && (dynoDataConnection != null))
             {
-                // Declared outside the loop, so a signal that is not read this tick keeps the
-                // previous relay's value.
                 float selectedSignal = 0;
 
                 // triggerSetups is indexed from 1 to 4, while setOkMask is indexed from 0; hence
                 // outputChannel - 1 below.
                 for (outputChannel = 1; outputChannel < 5; outputChannel++)
                 {
+                    // A signal that is not read this tick is 0, not the previous relay's value.
+                    selectedSignal = 0;
                     switch (configVMTronic.triggerSetups[outputChannel].triggerChannel)//Name of the selected datachannel
                     {
                         case "EngineRPM":
