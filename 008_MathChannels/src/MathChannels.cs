@@ -161,9 +161,6 @@ namespace MathChannels
 
         public bool parseAndCheckChannel(string equation, List<PluginContracts.OnePlugInDataConnection> allPluginConnections)
         {
-            // Stored before any check, so a rejected formula still replaces channelEquation.
-            channelEquation = equation;
-
             translatedChannelEquation = expandEquationString(equation, allPluginConnections);
             if(translatedChannelEquation == "")
             {
@@ -171,71 +168,84 @@ namespace MathChannels
                 return false;
             }
 
-            // Set before the thread starts. Both compile outcomes below clear it before returning.
+            // Set before the thread starts. Both compile outcomes below clear it before returning,
+            // and so does the finally when the compile throws.
             keepPleaseWaitWindowAlive.keepAlive = true;
             Thread pleaseWaitThread = new Thread(pleaseWaitWindow);
             pleaseWaitThread.Start();
- 
-            SyntaxTree mathChannelSyntaxTree = CSharpSyntaxTree.ParseText(embeddedCode());
-            // A random assembly name gives every compile a distinct name, since each result is
-            // loaded into the same process.
-            string fileName = System.IO.Path.GetRandomFileName();
-            // These DLLs are read from the current working directory and must exist there, or the
-            // compile cannot run.
-            var compilation = CSharpCompilation.Create(fileName,
-                                                    syntaxTrees: new[] { mathChannelSyntaxTree },
-                                                    references: new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location),
-                                                                        MetadataReference.CreateFromFile(typeof(System.Linq.Enumerable).Assembly.Location),
-                                                                        MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\DynoDataConnection.dll"),
-                                                                        MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\PluginContracts.dll"),
-                                                                        MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\Settings.dll"),
-                                                                        MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\System.Collections.dll")
-                                                                    },
-                                                    options: new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
-
-            EmitResult result;
-
-            using (var ms = new MemoryStream())
+            // The window closes however the compile ends, also when it throws.
+            try
             {
-                result = compilation.Emit(ms);
+ 
+                SyntaxTree mathChannelSyntaxTree = CSharpSyntaxTree.ParseText(embeddedCode());
+                // A random assembly name gives every compile a distinct name, since each result is
+                // loaded into the same process.
+                string fileName = System.IO.Path.GetRandomFileName();
+                // These DLLs are read from the current working directory and must exist there, or the
+                // compile cannot run.
+                var compilation = CSharpCompilation.Create(fileName,
+                                                        syntaxTrees: new[] { mathChannelSyntaxTree },
+                                                        references: new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location),
+                                                                            MetadataReference.CreateFromFile(typeof(System.Linq.Enumerable).Assembly.Location),
+                                                                            MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\DynoDataConnection.dll"),
+                                                                            MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\PluginContracts.dll"),
+                                                                            MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\Settings.dll"),
+                                                                            MetadataReference.CreateFromFile(System.Environment.CurrentDirectory + "\\System.Collections.dll")
+                                                                        },
+                                                        options: new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
 
-                if (!result.Success)
+                EmitResult result;
+
+                using (var ms = new MemoryStream())
                 {
-                    // Only errors and warnings treated as errors are reported; plain warnings do
-                    // not block the formula.
-                    IEnumerable<Diagnostic> failures = result.Diagnostics.Where(diagnostic =>
-                        diagnostic.IsWarningAsError ||
-                        diagnostic.Severity == DiagnosticSeverity.Error);
+                    result = compilation.Emit(ms);
 
-                    string mpg = "";
-
-                    foreach (Diagnostic diagnostic in failures)
+                    if (!result.Success)
                     {
-                        mpg += diagnostic.GetMessage().ToString() + ".\n";
-                    }
+                        // Only errors and warnings treated as errors are reported; plain warnings do
+                        // not block the formula.
+                        IEnumerable<Diagnostic> failures = result.Diagnostics.Where(diagnostic =>
+                            diagnostic.IsWarningAsError ||
+                            diagnostic.Severity == DiagnosticSeverity.Error);
+
+                        string mpg = "";
+
+                        foreach (Diagnostic diagnostic in failures)
+                        {
+                            mpg += diagnostic.GetMessage().ToString() + ".\n";
+                        }
 
                     
-                    // The window is gone before this thread shows anything: Mono's Windows Forms
-                    // cannot run windows on two threads at once.
-                    keepPleaseWaitWindowAlive.keepAlive = false;
-                    pleaseWaitThread.Join();
-                    System.Windows.Forms.MessageBox.Show("Error in formula: \n" + mpg, "Syntax error");
-                    return false;
-                }
-                else
-                {
-                    ms.Seek(0, SeekOrigin.Begin);
-                    Assembly assembly = Assembly.Load(ms.ToArray());
+                        // The window is gone before this thread shows anything: Mono's Windows Forms
+                        // cannot run windows on two threads at once.
+                        keepPleaseWaitWindowAlive.keepAlive = false;
+                        pleaseWaitThread.Join();
+                        System.Windows.Forms.MessageBox.Show("Error in formula: \n" + mpg, "Syntax error");
+                        return false;
+                    }
+                    else
+                    {
+                        ms.Seek(0, SeekOrigin.Begin);
+                        Assembly assembly = Assembly.Load(ms.ToArray());
 
-                    // This name must match the namespace and class written in embeddedCode.
-                    type = assembly.GetType("DynamicCode.Channel");
-                    obj = Activator.CreateInstance(type);
-                    validated = true;
-                    keepPleaseWaitWindowAlive.keepAlive = false;
-                    pleaseWaitThread.Join();
+                        // This name must match the namespace and class written in embeddedCode.
+                        type = assembly.GetType("DynamicCode.Channel");
+                        obj = Activator.CreateInstance(type);
+                        validated = true;
+                        // Stored only once it compiles, so a rejected formula keeps the channel's
+                        // formula and its compiled code together.
+                        channelEquation = equation;
+                        keepPleaseWaitWindowAlive.keepAlive = false;
+                        pleaseWaitThread.Join();
 
-                    return true;
+                        return true;
+                    }
                 }
+            }
+            finally
+            {
+                keepPleaseWaitWindowAlive.keepAlive = false;
+                pleaseWaitThread.Join();
             }
         }
 
