@@ -261,7 +261,12 @@ namespace DataConnection
         private void startOBDNoStatus()
         {
             int progress = 0;
-            this.startOBD(value => { progress = value; });
+            // The start task and the device changes connect while the polling loop waits for the
+            // port.
+            lock (this.Port)
+            {
+                this.startOBD(value => { progress = value; });
+            }
         }
 
         public bool startOBD(Action<int> setProgress)
@@ -313,11 +318,8 @@ namespace DataConnection
         private void watcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
             // Every matching device change runs the whole connect-or-reset check again on the
-            // watcher's thread, while the polling loop waits for the port.
-            lock (this.Port)
-            {
-                this.startOBDNoStatus();
-            }
+            // watcher's thread.
+            this.startOBDNoStatus();
         }
 
         public void StartOBDLoop()

@@ -236,7 +236,6 @@ namespace MathChannels
                         // formula and its compiled code together.
                         channelEquation = equation;
                         keepPleaseWaitWindowAlive.keepAlive = false;
-                        pleaseWaitThread.Join();
 
                         return true;
                     }
