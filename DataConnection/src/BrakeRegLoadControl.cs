@@ -23,22 +23,21 @@ namespace DataConnection
 
             gainScalingCurve = DynoUtils.StringToCurve(Settings.Properties.Settings.Default.gainScalingCurve);
             sweepRateScalingCurve = DynoUtils.StringToCurve(Settings.Properties.Settings.Default.sweepRateScalingCurve);
-            controllerStartRPM = (double)Settings.Properties.Settings.Default.loadControlStartRPM;
+            controllerStartRPM = Settings.Properties.Settings.Default.loadControlStartRPM;
             // Seeds the start offset so the first controller output is about brakeValBeforeTest:
             // at controllerStartRPM, p = -offset*gain/1000 = brakeValBeforeTest.
             loadControlOffsetStart = -1000L * (long)Settings.Properties.Settings.Default.brakeValBeforeTest
-             / (double)Settings.Properties.Settings.Default.loadControlStartGain;
+             / Settings.Properties.Settings.Default.loadControlStartGain;
             #endregion
         }
         private double LoadSweepController(double RPM, double RPMoffset, double deltaT, double gain)
         {
             #region France Changes
-            // Despite the name, this is a derivative term: the change in angular speed (rad/s) per
-            // second, times loadControlKd.
-            double i = (RPM * 2 * Math.PI / 60 - previousRPM * 2 * Math.PI / 60) / deltaT * Settings.Properties.Settings.Default.loadControlKd;
+            // The change in angular speed (rad/s) per second, times loadControlKd.
+            double derivativeTerm = (RPM * 2 * Math.PI / 60 - previousRPM * 2 * Math.PI / 60) / deltaT * Settings.Properties.Settings.Default.loadControlKd;
             // The RPM offset shifts the speed at which braking starts; a higher offset means less
             // brake at the same RPM.
-            double p = (RPM - controllerStartRPM - RPMoffset) * gain / 1000 + i;
+            double p = (RPM - controllerStartRPM - RPMoffset) * gain / 1000 + derivativeTerm;
             #endregion
             // Output is limited to the 0..100 percent the brake accepts.
             p = Math.Min(100.0, p);
@@ -54,7 +53,7 @@ namespace DataConnection
             // returns 0.
             if (fixedBrakeOn && previousBrakeVal <= Settings.Properties.Settings.Default.brakeForceAfterRun)
             {
-                if(currentRPM != 0) return (double)Settings.Properties.Settings.Default.brakeForceAfterRun;
+                if(currentRPM != 0) return Settings.Properties.Settings.Default.brakeForceAfterRun;
                 else return 0;
             }
             double brakeVal = 0;
@@ -62,25 +61,25 @@ namespace DataConnection
             if (loggingDelay)
             {
                 #region France Changes
-                if ((bool)Settings.Properties.Settings.Default.loadControlRegulatorStartEnabled)
+                if (Settings.Properties.Settings.Default.loadControlRegulatorStartEnabled)
                 {
                     // Integral correction of the start offset: while RPM stays above
                     // loadControlStartRPM the offset falls, which raises the brake.
-                    double iDiff = (currentRPM -(double) Settings.Properties.Settings.Default.loadControlStartRPM) * (double)Settings.Properties.Settings.Default.loadControlStartKi * deltaT;
+                    double iDiff = (currentRPM - Settings.Properties.Settings.Default.loadControlStartRPM) * Settings.Properties.Settings.Default.loadControlStartKi * deltaT;
                     loadControlOffsetStart = loadControlOffsetStart - iDiff;
                 }
                 brakeVal = LoadSweepController(currentRPM, loadControlOffsetStart, deltaT,
-                    (double)Settings.Properties.Settings.Default.loadControlStartGain);
+                    Settings.Properties.Settings.Default.loadControlStartGain);
                 // Back-computes the sweep offset that would give the same brakeVal with the main
                 // gain, so the switch out of the logging delay has no jump in brake.
                 loadControlOffset = currentRPM - controllerStartRPM 
-                    -1000*brakeVal / ScaleGain((double)Settings.Properties.Settings.Default.loadControlGain,
+                    -1000*brakeVal / ScaleGain(Settings.Properties.Settings.Default.loadControlGain,
                     currentRPM);
                 #endregion
             }
             else
             {
-                double loadControlRate = ScaleSweepRate((double)Settings.Properties.Settings.Default.loadControlRateRPM, currentRPM);
+                double loadControlRate = ScaleSweepRate(Settings.Properties.Settings.Default.loadControlRateRPM, currentRPM);
                 if (sweepOn)
                 {
                     // Offset grows only while sweeping, so the set speed climbs at loadControlRate
@@ -98,7 +97,7 @@ namespace DataConnection
         }
         private double ScaleSweepRate(double sweepRate, double RPM)
         {
-            if ((bool)Settings.Properties.Settings.Default.enableLoadControlScaling)
+            if (Settings.Properties.Settings.Default.enableLoadControlScaling)
             {
                 // Curve factor is looked up at the current RPM, so the rate changes during the
                 // sweep.
@@ -108,7 +107,7 @@ namespace DataConnection
         }
         private double ScaleGain(double gain, double RPM)
         {
-            if ((bool)Settings.Properties.Settings.Default.enableLoadControlScaling)
+            if (Settings.Properties.Settings.Default.enableLoadControlScaling)
             {
                 return gain * DynoUtils.ScaleCurve(RPM, this.gainScalingCurve);
             }
