@@ -346,8 +346,8 @@ namespace DataConnection
             {
                 // If the corresponding sensor is set to not control its brake, leave the
                 // brake alone. (Expert only)
-                if (Settings.Properties.Settings.Default.rpm1FunctionIndex == 0 ||
-                    Settings.Properties.Settings.Default.rpm1FunctionIndex == 1) // controls pair 1
+                if (Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                    Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex) // controls pair 1
                 {
                     // A non-zero brakeSweepUp overrides the controller output and sets the brake
                     // directly.
@@ -361,14 +361,14 @@ namespace DataConnection
                     }
                     // Index 1 mirrors this brake's value onto its partner. If sensor 2 also runs
                     // below, its value is written last and both brakes end up with it.
-                    if (Settings.Properties.Settings.Default.rpm1FunctionIndex == 1)
+                    if (Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                     {
                         brakeVal2 = brakeVal1;
                     }
                 }
 
-                if (Settings.Properties.Settings.Default.rpm2FunctionIndex == 0 ||
-                    Settings.Properties.Settings.Default.rpm2FunctionIndex == 1) // controls pair 2
+                if (Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                    Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex) // controls pair 2
                 {
                     if (brakeSweepUp != 0)
                     {
@@ -378,7 +378,7 @@ namespace DataConnection
                     {
                         brakeVal2 = CalcBrakeVal2(RpmAverageBrake2.Average(), targetRPM, deltaTSum, loggingDelay, sweepOn, fixedBrakeOn);
                     }
-                    if (Settings.Properties.Settings.Default.rpm2FunctionIndex == 1)
+                    if (Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                     {
                         brakeVal1 = brakeVal2;
                     }
@@ -388,8 +388,8 @@ namespace DataConnection
 
                 if (SensorAndBrakeConfig.NumberOfBrakes() == 4)
                 {
-                    if (Settings.Properties.Settings.Default.rpm3FunctionIndex == 0 ||
-                        Settings.Properties.Settings.Default.rpm3FunctionIndex == 1) // controls pair 3
+                    if (Settings.Properties.Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                        Settings.Properties.Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex) // controls pair 3
                     {
                         if (brakeSweepUp != 0)
                         {
@@ -399,14 +399,14 @@ namespace DataConnection
                         {
                             brakeVal3 = CalcBrakeVal3(RpmAverageBrake3.Average(), targetRPM, deltaTSum, loggingDelay, sweepOn, fixedBrakeOn);
                         }
-                        if (Settings.Properties.Settings.Default.rpm3FunctionIndex == 1)
+                        if (Settings.Properties.Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                         {
                             brakeVal4 = brakeVal3;
                         }
                     }
 
-                    if (Settings.Properties.Settings.Default.rpm4FunctionIndex == 0 ||
-                        Settings.Properties.Settings.Default.rpm4FunctionIndex == 1) // controls pair 4
+                    if (Settings.Properties.Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                        Settings.Properties.Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex) // controls pair 4
                     {
                         if (brakeSweepUp != 0)
                         {
@@ -416,7 +416,7 @@ namespace DataConnection
                         {
                             brakeVal4 = CalcBrakeVal4(RpmAverageBrake4.Average(), targetRPM, deltaTSum, loggingDelay, sweepOn, fixedBrakeOn);
                         }
-                        if (Settings.Properties.Settings.Default.rpm4FunctionIndex == 1)
+                        if (Settings.Properties.Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                         {
                             brakeVal3 = brakeVal4;
                         }
@@ -641,7 +641,7 @@ namespace DataConnection
 
             double instantRoller1RPM = 0, instantRoller2RPM = 0, instantRoller3RPM = 0, instantRoller4RPM = 0;
 
-            if (Settings.Properties.Settings.Default.rpm1FunctionIndex == 0)
+            if (Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
             {
                 roller1 = thisSample.roller1RPM;
                 // Power term: (angular acceleration times inertia plus load cell torque) times
@@ -655,7 +655,7 @@ namespace DataConnection
                 // With linked brakes, when sensor 2 does not drive its own pair, brake 2 power
                 // uses roller 1 speed and acceleration.
                 if (Settings.Properties.Settings.Default.physicallyLinkedBrakes &&
-                    Settings.Properties.Settings.Default.rpm2FunctionIndex != 0)
+                    Settings.Properties.Settings.Default.rpm2FunctionIndex != SourceIndex.rpmInputFunctionLoadCellIndex)
                 {
                     loadCellHP2 = (e.processedDynoSample.angularAcceleration1 * drumInertia2 +
                         thisSample.loadCell2Torque.torqueInNm) * roller1;
@@ -663,7 +663,7 @@ namespace DataConnection
                     loadCell2Torque = thisSample.loadCell2Torque.torqueInNm;
                 }
             }
-            else if (Settings.Properties.Settings.Default.rpm1FunctionIndex == 1)
+            else if (Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
             {
                 roller1 = thisSample.roller1RPM;
                 loadCellHP = (e.processedDynoSample.angularAcceleration1 * drumInertia1 +
@@ -683,7 +683,7 @@ namespace DataConnection
                 loadCell2Torque = thisSample.loadCell2Torque.torqueInNm;
             }
 
-            if (Settings.Properties.Settings.Default.rpm2FunctionIndex == 0)
+            if (Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
             {
                 roller2 = thisSample.roller2RPM;
                 loadCellHP2 = (e.processedDynoSample.angularAcceleration2 * drumInertia2 +
@@ -695,7 +695,7 @@ namespace DataConnection
                 // This is the mirror of the linked case above, with brake 1 driven from roller 2.
                 // If both sensors have index 0, neither linked branch runs.
                 if (Settings.Properties.Settings.Default.physicallyLinkedBrakes &&
-                    Settings.Properties.Settings.Default.rpm1FunctionIndex != 0)
+                    Settings.Properties.Settings.Default.rpm1FunctionIndex != SourceIndex.rpmInputFunctionLoadCellIndex)
                 {
                     loadCellHP = (e.processedDynoSample.angularAcceleration2 * drumInertia1 +
                         thisSample.loadCell1Torque.torqueInNm) * roller2;
@@ -703,7 +703,7 @@ namespace DataConnection
                     loadCell1Torque = thisSample.loadCell1Torque.torqueInNm;
                 }
             }
-            else if (Settings.Properties.Settings.Default.rpm2FunctionIndex == 1)
+            else if (Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
             {
                 // At index 1, sensor 2 speaks for both brakes in the pair. This overwrites
                 // anything the sensor 1 branch set above, so sensor 2 wins when both are set.
@@ -738,7 +738,7 @@ namespace DataConnection
                 thisSample.instantRoller3RPM = this.instantRoller3RPM;
                 thisSample.instantRoller4RPM = this.instantRoller4RPM;
 
-                if (Settings.Properties.Settings.Default.rpm3FunctionIndex == 0)
+                if (Settings.Properties.Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
                 {
                     roller3 = thisSample.roller3RPM;
                     loadCellHP3 = (angularAcceleration3 * drumInertia3 +
@@ -747,7 +747,7 @@ namespace DataConnection
                     instantRoller3RPM = thisSample.instantRoller3RPM;
                     loadCell3Torque = thisSample.loadCell3Torque.torqueInNm;
                 }
-                else if (Settings.Properties.Settings.Default.rpm3FunctionIndex == 1)
+                else if (Settings.Properties.Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                 {
                     roller3 = thisSample.roller3RPM;
                     loadCellHP3 = (angularAcceleration3 * drumInertia3 +
@@ -764,7 +764,7 @@ namespace DataConnection
                     loadCell4Torque = thisSample.loadCell4Torque.torqueInNm;
                 }
 
-                if (Settings.Properties.Settings.Default.rpm4FunctionIndex == 0) 
+                if (Settings.Properties.Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex) 
                 {
                     roller4 = thisSample.roller4RPM;
                     loadCellHP4 = (angularAcceleration4 * drumInertia4 +
@@ -773,7 +773,7 @@ namespace DataConnection
                     instantRoller4RPM = thisSample.instantRoller4RPM;
                     loadCell4Torque = thisSample.loadCell4Torque.torqueInNm;
                 } 
-                else if (Settings.Properties.Settings.Default.rpm4FunctionIndex == 1)
+                else if (Settings.Properties.Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                 {
                     // Sensor 4 at index 1 overrides values set by the sensor 3 branch, in the same
                     // way as for sensors 1 and 2.
@@ -824,14 +824,14 @@ namespace DataConnection
                     thisSample.instantEngineRPM = ((instantRoller1RPM + instantRoller2RPM) / 2) * thisSample.gearRatio;
                 }
             }
-            else if (Settings.Properties.Settings.Default.rpm1FunctionIndex == 0 ||
-                     Settings.Properties.Settings.Default.rpm1FunctionIndex == 1)
+            else if (Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                     Settings.Properties.Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
             {
                 thisSample.engineRPM = roller1 * thisSample.gearRatio;
                 thisSample.instantEngineRPM = instantRoller1RPM * thisSample.gearRatio;
             }
-            else if (Settings.Properties.Settings.Default.rpm2FunctionIndex == 0 ||
-                     Settings.Properties.Settings.Default.rpm2FunctionIndex == 1)
+            else if (Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex ||
+                     Settings.Properties.Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
             {
                 thisSample.engineRPM = roller2 * thisSample.gearRatio;
                 thisSample.instantEngineRPM = instantRoller2RPM * thisSample.gearRatio;

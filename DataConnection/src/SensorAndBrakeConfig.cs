@@ -61,9 +61,9 @@ namespace DataConnection
             {
                 case 1: // Left roller
                     {
-                        if ((Settings.Default.rpm1FunctionIndex == 0)
-                            || (Settings.Default.rpm1FunctionIndex == 1)
-                            || (Settings.Default.rpm2FunctionIndex == 1)
+                        if ((Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
+                            || (Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
+                            || (Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                             || Settings.Default.physicallyLinkedBrakes)
                         {
                             return true;
@@ -73,9 +73,9 @@ namespace DataConnection
                     break;
                 case 2: // Right roller
                     {
-                        if ((Settings.Default.rpm2FunctionIndex == 0)
-                            || (Settings.Default.rpm1FunctionIndex == 1)
-                            || (Settings.Default.rpm2FunctionIndex == 1)
+                        if ((Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
+                            || (Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
+                            || (Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex)
                             || Settings.Default.physicallyLinkedBrakes)
                         {
                             return true;
@@ -106,12 +106,12 @@ namespace DataConnection
         {
             uint n = 0;
 
-            if (Settings.Default.rpm1FunctionIndex == 0)
+            if (Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
             {
                 n++;
             }
 
-            if (Settings.Default.rpm2FunctionIndex == 0)
+            if (Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
             {
                 n++;
             }
@@ -119,21 +119,21 @@ namespace DataConnection
             // This must follow the two counts above, because index 1 on either sensor overrides
             // them to a single sensor. Sensors 3 and 4 are added afterwards, so rpm1 at 0, rpm2 at
             // 1, rpm3 at 0 and rpm4 at 2 with four brakes gives 2.
-            if ((Settings.Default.rpm1FunctionIndex == 1) || (Settings.Default.rpm2FunctionIndex == 1))
+            if ((Settings.Default.rpm1FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex) || (Settings.Default.rpm2FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex))
             {
                 n = 1;
             }
 
             if (Settings.Default.fourBrakes)
             {
-                if ((Settings.Default.rpm3FunctionIndex == 0)
-                    || (Settings.Default.rpm3FunctionIndex == 1))
+                if ((Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
+                    || (Settings.Default.rpm3FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex))
                 {
                     n++;
                 }
 
-                if ((Settings.Default.rpm4FunctionIndex == 0)
-                    || (Settings.Default.rpm4FunctionIndex == 1))
+                if ((Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionLoadCellIndex)
+                    || (Settings.Default.rpm4FunctionIndex == SourceIndex.rpmInputFunctionBothLoadCellsIndex))
                 {
                     n++;
                 }
@@ -280,7 +280,7 @@ namespace DataConnection
                 sensorAndBrakeConfigWord &= ~(BRAKE1_ATTACHED | BRAKE2_ATTACHED);
             }
 
-            Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
+            Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
 
             return sensorAndBrakeConfigWord;
         }
@@ -293,27 +293,26 @@ namespace DataConnection
         /// <returns>Configuration word.</returns>
         public static int SetBrakeType(uint type)
         {
-            // 3 << 11 is 6144, the stepper and analog bits. Both words are cleared first so the
-            // two types never overlap. Type 0, 3 or any other value leaves them clear, which
-            // BrakeTypeAttached reads as PWM.
-            sensorAndBrakeConfigWord &= ~(3 << 11); // Bit 11 and 12
-            sensorAndBrakeConfigWord2 &= ~(3 << 11);
+            // Both words lose the stepper and analog bits first so the two types never overlap.
+            // Type 0, 3 or any other value leaves them clear, which BrakeTypeAttached reads as PWM.
+            sensorAndBrakeConfigWord &= ~(STEPPER_BRAKE | ANALOG_BRAKE); // Bit 11 and 12
+            sensorAndBrakeConfigWord2 &= ~(STEPPER_BRAKE | ANALOG_BRAKE);
 
-            if (type == 1)
+            if (type == STEPPER_BRAKE_TYPE)
             {
                 // Stepper motor
-                sensorAndBrakeConfigWord |= (short)(STEPPER_BRAKE);
-                sensorAndBrakeConfigWord2 |= (short)(STEPPER_BRAKE);
+                sensorAndBrakeConfigWord |= STEPPER_BRAKE;
+                sensorAndBrakeConfigWord2 |= STEPPER_BRAKE;
             }
-            else if (type == 2)
+            else if (type == ANALOG_BRAKE_TYPE)
             {
                 // Analog brake
-                sensorAndBrakeConfigWord |= (short)(ANALOG_BRAKE);
-                sensorAndBrakeConfigWord2 |= (short)(ANALOG_BRAKE);
+                sensorAndBrakeConfigWord |= ANALOG_BRAKE;
+                sensorAndBrakeConfigWord2 |= ANALOG_BRAKE;
             }
 
-            Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
-            Settings.Default.sensorAndBrakeConfig2 = (int)sensorAndBrakeConfigWord2;
+            Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
+            Settings.Default.sensorAndBrakeConfig2 = sensorAndBrakeConfigWord2;
 
             return sensorAndBrakeConfigWord;
         }
@@ -381,7 +380,7 @@ namespace DataConnection
                 sensorAndBrakeConfigWord &= ~LOADCELL2_ATTACHED;
             }
 
-            Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
+            Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
 
             return sensorAndBrakeConfigWord;
         }
@@ -405,7 +404,7 @@ namespace DataConnection
                 sensorAndBrakeConfigWord &= ~RPM2_ATTACHED;
             }
 
-            Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
+            Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
         }
 
         /// <summary>
@@ -437,7 +436,7 @@ namespace DataConnection
                 sensorAndBrakeConfigWord &= (short)~mask;
             }
 
-            Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
+            Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
         }
 
         /// <summary>
@@ -479,7 +478,7 @@ namespace DataConnection
             // setters.
             if (oldSensorAndBrakeConfigWord != sensorAndBrakeConfigWord)
             {
-                Settings.Default.sensorAndBrakeConfig = (int)sensorAndBrakeConfigWord;
+                Settings.Default.sensorAndBrakeConfig = sensorAndBrakeConfigWord;
             }
         }
 
