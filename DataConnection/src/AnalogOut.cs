@@ -5,7 +5,7 @@ namespace DataConnection
         public static double minVoltage {
             get
             {
-                return (double)Settings.Properties.Settings.Default.analogMinVoltage;
+                return Settings.Properties.Settings.Default.analogMinVoltage;
             }
             set
             {
@@ -17,7 +17,7 @@ namespace DataConnection
         {
             get
             {
-                return (double)Settings.Properties.Settings.Default.analogMaxVoltage;
+                return Settings.Properties.Settings.Default.analogMaxVoltage;
             }
             set
             {

@@ -143,14 +143,12 @@ namespace DataConnection
             while (PWMvsPercentage[i, 0] < percentage && i < 7)
                 i++;
 
-            var y = linear(
+            return linear(
                 percentage,
                 PWMvsPercentage[i - 1, 0],
                 PWMvsPercentage[i, 0],
                 PWMvsPercentage[i - 1, 1],
                 PWMvsPercentage[i, 1]);
-
-            return y;
         }
 
         /// <summary>

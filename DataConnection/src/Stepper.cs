@@ -49,7 +49,7 @@ namespace DataConnection
             // A zero maximum frequency returns a zero period instead of dividing by zero. The
             // integer division truncates, so 30000 gives 3, not 3.33.
             if (maxStepperFreq != 0)
-                return (uint)(stepperCounterFrequency / maxStepperFreq);
+                return stepperCounterFrequency / maxStepperFreq;
 
             return 0;
         }
