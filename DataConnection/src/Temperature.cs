@@ -7,32 +7,32 @@ namespace DataConnection
     /// </summary>
     public class Temperature
     {
-        private double tInC1;
+        private double celsius;
 
-        private double tInF1;
+        private double fahrenheit;
 
         public double tInC
         {
-            get { return this.tInC1; }
+            get { return this.celsius; }
 
             set
             {
-                this.tInC1 = value;
+                this.celsius = value;
                 // This is an offset conversion, not a plain factor. 100 C gives 212 F, 0 C gives
                 // 32 F, and -40 is the same in both.
-                this.tInF1 = (value * 1.8) + 32;
+                this.fahrenheit = (value * 1.8) + 32;
             }
         }
 
         public double tInF
         {
-            get { return this.tInF1; }
+            get { return this.fahrenheit; }
 
             set
             {
                 // Exact inverse of the Celsius setter, so 212 F gives 100 C.
-                this.tInC1 = (value - 32) / 1.8;
-                this.tInF1 = value;
+                this.celsius = (value - 32) / 1.8;
+                this.fahrenheit = value;
             }
         }
 

@@ -7,9 +7,9 @@ namespace DataConnection
     /// </summary>
     public class Torque
     {
-        private double torqueInNm1;
+        private double newtonMetres;
 
-        private double torqueInLbFt1;
+        private double poundFeet;
 
         /// <summary>
         /// Both setters update both fields, and value and otherValue go through these setters, so
@@ -17,25 +17,25 @@ namespace DataConnection
         /// </summary>
         public double torqueInNm
         {
-            get { return this.torqueInNm1; }
+            get { return this.newtonMetres; }
 
             set
             {
-                this.torqueInNm1 = value;
-                this.torqueInLbFt1 = value * 0.7375621492780272;
+                this.newtonMetres = value;
+                this.poundFeet = value * 0.7375621492780272;
             }
         }
 
         public double torqueInLbFt
         {
-            get { return this.torqueInLbFt1; }
+            get { return this.poundFeet; }
 
             set
             {
                 // Divides by the same factor the Nm setter multiplies by, so a round trip returns
                 // the input up to floating-point rounding.
-                this.torqueInNm1 = value / 0.7375621492780272;
-                this.torqueInLbFt1 = value;
+                this.newtonMetres = value / 0.7375621492780272;
+                this.poundFeet = value;
             }
         }
 
