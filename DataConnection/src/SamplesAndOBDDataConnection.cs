@@ -559,7 +559,6 @@ namespace DataConnection
         /// <returns></returns>
         private string ReadResponse()
         {
-            bool timer_run = false;
             string response_str = "";
             System.Diagnostics.Stopwatch timeout_timer = new Stopwatch();
             timeout_timer.Start();
@@ -569,11 +568,6 @@ namespace DataConnection
             while (!response_str.EndsWith(">"))
             {
                 response_str = response_str + this.Port.ReadExisting();
-                if (!timer_run)
-                {
-                    timer_run = true;
-                }
-
                 // Timeout and fail if none found in 3 seconds
                 if (timeout_timer.ElapsedMilliseconds > 3000)
                 {
@@ -615,10 +609,10 @@ namespace DataConnection
             string hex = "4" + commandString.Substring(1, 3);
             if (response.StartsWith(hex))
             {
-                string[] ss = response.Split(new char[] { '\r' });
+                string[] lines = response.Split(new char[] { '\r' });
                 // This relies on headers, spaces and echo being turned off in Connect, e.g.
                 // "410C1AF8\r\r>" becomes "1AF8", which is 6904.
-                resultString = ss[0].Substring(4, ss[0].Length - 4);
+                resultString = lines[0].Substring(4, lines[0].Length - 4);
             }
             else
             {
