@@ -118,12 +118,12 @@ namespace KMTronic
 
             if (allPluginChannels != null)
             {
-                foreach (OnePlugInDataConnection i in allPluginChannels)
+                foreach (OnePlugInDataConnection conn in allPluginChannels)
                 {
                     // Channels without a name are skipped because selection is matched by name.
-                    if (i.name != null)
+                    if (conn.name != null)
                     {
-                        triggerSignals.Add(i.name);
+                        triggerSignals.Add(conn.name);
                     }
                 }
             }
@@ -203,7 +203,7 @@ namespace KMTronic
                         default: // Received name from plugin dataconnections
                             try
                             {
-                                selectedSignal = (float)allPluginChannels.First(x => x.name == configVMTronic.triggerSetups[outputChannel].triggerChannel).y;
+                                selectedSignal = allPluginChannels.First(x => x.name == configVMTronic.triggerSetups[outputChannel].triggerChannel).y;
                             }
                             catch
                             {

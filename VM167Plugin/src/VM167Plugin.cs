@@ -243,9 +243,9 @@ namespace VM167Plugin
             }
             if (OnConfigurationChange != null)
             {
-                ConnectionChangeEventArgs eh = new ConnectionChangeEventArgs();
-                eh.pluginDataConnections = pluginDataConnections;
-                OnConfigurationChange(this, eh);
+                ConnectionChangeEventArgs args = new ConnectionChangeEventArgs();
+                args.pluginDataConnections = pluginDataConnections;
+                OnConfigurationChange(this, args);
             }
         }
 
