@@ -56,7 +56,7 @@ namespace MathChannels
         /// </summary>
         string embeddedCode()
         {
-            string mathChannelEmbedded = @"
+            return @"
                 using System;
                 using PluginContracts;
                 using DataConnection;
@@ -73,7 +73,6 @@ namespace MathChannels
                         }
                     }
                 }";
-            return mathChannelEmbedded;
         }
 
         /// <summary>
@@ -82,26 +81,24 @@ namespace MathChannels
         /// d.polledDataSet.aux1+p[2].y. Returns "" for an unknown name, and also for empty input;
         /// callers treat "" as failure.
         /// </summary>
-        public string expandEquationString(String ss, List<OnePlugInDataConnection> allPluginConnections)
+        public string expandEquationString(String sourceString, List<OnePlugInDataConnection> allPluginConnections)
         {
             string returnString = "";
-            int rightBracketLocation = 0;
-            int rightBracketLength = 0;
+            int openingQuoteLocation = 0;
+            int channelNameLength = 0;
 
-            string sourceString = ss;
-
-            Match openingBracket = Regex.Match(sourceString, "\"");
-            while (openingBracket.Success)
+            Match openingQuote = Regex.Match(sourceString, "\"");
+            while (openingQuote.Success)
             {
                 
-                rightBracketLocation = openingBracket.Index;
-                returnString += sourceString.Substring(0, rightBracketLocation);
+                openingQuoteLocation = openingQuote.Index;
+                returnString += sourceString.Substring(0, openingQuoteLocation);
 
-                int channelStringStart = rightBracketLocation + 1;
+                int channelStringStart = openingQuoteLocation + 1;
                 // The match is taken on the remainder after the opening quote, so its index equals
                 // the length of the name.
-                rightBracketLength = (Regex.Match(sourceString.Substring(channelStringStart), "\"").Index);
-                string channel = sourceString.Substring(channelStringStart, rightBracketLength);
+                channelNameLength = (Regex.Match(sourceString.Substring(channelStringStart), "\"").Index);
+                string channel = sourceString.Substring(channelStringStart, channelNameLength);
                 switch (channel)
                 {
                     case "Engine RPM":
@@ -142,9 +139,9 @@ namespace MathChannels
                 }
 
                 // Continues after the closing quote.
-                sourceString = sourceString.Substring(channelStringStart + rightBracketLength + 1);
+                sourceString = sourceString.Substring(channelStringStart + channelNameLength + 1);
 
-                openingBracket = Regex.Match(sourceString, "\"");
+                openingQuote = Regex.Match(sourceString, "\"");
             }
             
             returnString += sourceString;
@@ -208,11 +205,11 @@ namespace MathChannels
                             diagnostic.IsWarningAsError ||
                             diagnostic.Severity == DiagnosticSeverity.Error);
 
-                        string mpg = "";
+                        string messages = "";
 
                         foreach (Diagnostic diagnostic in failures)
                         {
-                            mpg += diagnostic.GetMessage().ToString() + ".\n";
+                            messages += diagnostic.GetMessage().ToString() + ".\n";
                         }
 
                     
@@ -220,7 +217,7 @@ namespace MathChannels
                         // cannot run windows on two threads at once.
                         keepPleaseWaitWindowAlive.keepAlive = false;
                         pleaseWaitThread.Join();
-                        System.Windows.Forms.MessageBox.Show("Error in formula: \n" + mpg, "Syntax error");
+                        System.Windows.Forms.MessageBox.Show("Error in formula: \n" + messages, "Syntax error");
                         return false;
                     }
                     else
@@ -326,10 +323,10 @@ namespace MathChannels
             for (int i = 0; (i + 2) < split.Count(); i += 3)
             {
                 MathChannel m = new MathChannel();
-                var p = split[i + 1];
+                var equation = split[i + 1];
                 // Each saved formula is recompiled here, with the please-wait window and any error
                 // box shown at startup.
-                if (m.parseAndCheckChannel(p, allPluginConnections))
+                if (m.parseAndCheckChannel(equation, allPluginConnections))
                 {
                     // Name and unit are applied only after a successful compile; they are not
                     // checked.
@@ -351,9 +348,9 @@ namespace MathChannels
                 OnConfigurationChange(this, ccEvent);
             }
 
-            foreach (var d1 in data)
+            foreach (var channel in data)
             {
-                d1.pluginName = name;
+                channel.pluginName = name;
             }
 
         }
@@ -377,10 +374,10 @@ namespace MathChannels
         {
 
             // The table edits the mathChannels list and its items in place.
-            MathChannelTable mct = new MathChannelTable(mathChannels, dynoDataConnection, allPluginConnections);
-            mct.ShowDialog();
+            MathChannelTable table = new MathChannelTable(mathChannels, dynoDataConnection, allPluginConnections);
+            table.ShowDialog();
 
-            if (mct.DialogResult == DialogResult.OK)
+            if (table.DialogResult == DialogResult.OK)
             {
                 // Only compiled channels are published to the host, but every channel in the list
                 // is saved below, so an uncompiled one is checked again at the next start.
