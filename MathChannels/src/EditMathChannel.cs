@@ -15,12 +15,12 @@ namespace MathChannels
         /// Holds the channel being edited. The OK button writes back to it through
         /// parseAndCheckChannel, so the caller sees any change in that instance.
         /// </summary>
-        public EditMathChannel( List<PluginContracts.OnePlugInDataConnection> pp, MathChannel m )
+        public EditMathChannel( List<PluginContracts.OnePlugInDataConnection> plugInDataCollection, MathChannel mathChannel )
         {
             InitializeComponent();
 
-            this.plugInDataCollection = pp;
-            this.mathChannel = m;
+            this.plugInDataCollection = plugInDataCollection;
+            this.mathChannel = mathChannel;
 
             equationTextBox.Text = mathChannel.channelEquation;
 
@@ -37,9 +37,9 @@ namespace MathChannels
             channelSelectorComboBox.Items.Add("Aux3");
             channelSelectorComboBox.SelectedIndex = 0;
 
-            foreach (var d in plugInDataCollection)
+            foreach (var connection in plugInDataCollection)
             {
-                channelSelectorComboBox.Items.Add(d.name);
+                channelSelectorComboBox.Items.Add(connection.name);
             }
         }
 

@@ -66,9 +66,8 @@ namespace VM167Plugin
                                      minUnit[i].ToString(ci),
                                      maxUnit[i].ToString(ci));
             }
-            var setupString = builder.ToString();
             // This only sets the in-memory setting; nothing here writes it to disk.
-            Settings.Default.setupString = setupString;
+            Settings.Default.setupString = builder.ToString();
         }
         private void loadSetup()
         {
