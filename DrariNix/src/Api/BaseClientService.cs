@@ -33,15 +33,13 @@ namespace DrariNix.Api
                 {
                     try
                     {
-                        var result = JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                        return result;
+                        return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                     }
                     catch
                     {
                         // Malformed JSON is swallowed and a default-constructed T returned, which
                         // is why T needs new().
-                        var result = new T();
-                        return result;
+                        return new T();
                     }
                 }
 
